@@ -12,7 +12,7 @@ public class EnemyController : MonoBehaviour
     [SerializeField]
     private Transform Player;   //プレイヤーのウトランスフォーム
     /// <summary>
-    /// Must hold at least one point; Patrol indexes it every frame with no length check.
+    /// Must hold at least one point; Patrol indexes it with no length check.
     /// </summary>
     [SerializeField]
     private Transform[] PatrolRoot; //敵の巡回ポイントをTransform[配列]で取得して格納する
@@ -187,10 +187,10 @@ public class EnemyController : MonoBehaviour
                     //アニメーション再生
                     m_animator.SetTrigger(kAnimatorPramWalk);
                 }
-            }
 
-            //指定された巡回先へ移動する
-            m_navMeshAgent.SetDestination(PatrolRoot[m_patrolRootNo].position);
+                //指定された巡回先へ移動する
+                m_navMeshAgent.SetDestination(PatrolRoot[m_patrolRootNo].position);
+            }
         }
     }
 
