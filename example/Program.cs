@@ -49,7 +49,7 @@ public static class Program
         return waypoint;
     }
 
-    private static void Frames(int count)
+    public static void Frames(int count)
     {
         for (int i = 0; i < count; i++)
         {

@@ -4,6 +4,7 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.AI;
 using Xunit;
+using static Program;
 using RoutineType = EnemyController.RoutineType;
 
 /// <summary>
@@ -18,7 +19,7 @@ public class JobTests
     private PlayerController m_player;
     private EnemyController m_enemy;
 
-    public JobTests() => (m_player, m_enemy) = Program.BuildScene(false);
+    public JobTests() => (m_player, m_enemy) = BuildScene(false);
 
     private Transform Player => m_player.transform;
     private Transform Enemy => m_enemy.transform;
@@ -30,14 +31,6 @@ public class JobTests
         typeof(EnemyController).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
 
     private RoutineType Routine => (RoutineType)EnemyField("m_routine").GetValue(m_enemy);
-
-    private static void Frames(int count)
-    {
-        for (int i = 0; i < count; i++)
-        {
-            Engine.Frame();
-        }
-    }
 
     private static void Click(float x, float y)
     {
@@ -76,7 +69,7 @@ public class JobTests
     [Fact]
     public void P2_ArrowKeysTurnThePlayerAndMoveItAlongItsFacing()
     {
-        (m_player, m_enemy) = Program.BuildScene(true);
+        (m_player, m_enemy) = BuildScene(true);
         foreach (var (key, frames) in new[] { (KeyCode.RightArrow, 30), (KeyCode.UpArrow, 60), (KeyCode.LeftArrow, 30), (KeyCode.DownArrow, 60) })
         {
             Input.keysHeld.Add(key);
@@ -96,7 +89,7 @@ public class JobTests
         Assert.Equal(new Vector3(0f, 0f, -12f), Player.position);
         Assert.Equal(0f, Player.rotation.eulerAngles.y);
 
-        (m_player, m_enemy) = Program.BuildScene(true);
+        (m_player, m_enemy) = BuildScene(true);
         Click(25f, 10f);
         Frames(30);
         Assert.Equal(new Vector3(0f, 0f, -12f), Player.position);
