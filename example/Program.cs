@@ -90,7 +90,8 @@ public static class Program
             var state = enemyAnimator.GetCurrentAnimatorStateInfo(0);
             Console.WriteLine($"player {player.transform.position} yaw {player.transform.rotation.eulerAngles.y:F1}"
                 + $" SPEED {playerAnimator.GetFloat("SPEED"):F2} | enemy {enemy.transform.position}"
-                + $" speed {enemy.GetComponent<NavMeshAgent>().speed:F2} {enemyAnimator.triggerStates.Values.FirstOrDefault(state.IsName)}");
+                + $" speed {enemy.GetComponent<NavMeshAgent>().speed:F2} {enemyAnimator.triggerStates.Values.FirstOrDefault(state.IsName)}"
+                + $" {state.normalizedTime:F2}");
         }
     }
 }
