@@ -57,6 +57,16 @@ public static class Program
         }
     }
 
+    /// <summary>
+    /// One frame in which the left button goes down at screen pixel (x, y).
+    /// </summary>
+    public static void Click(float x, float y)
+    {
+        Input.mousePosition = new Vector3(x, y, 0f);
+        Input.buttonsDown.Add(0);
+        Engine.Frame();
+    }
+
     public static void Main(string[] args)
     {
         CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
@@ -70,9 +80,7 @@ public static class Program
             switch (words.FirstOrDefault())
             {
                 case "click":
-                    Input.mousePosition = new Vector3(float.Parse(words[1]), float.Parse(words[2]), 0f);
-                    Input.buttonsDown.Add(0);
-                    Engine.Frame();
+                    Click(float.Parse(words[1]), float.Parse(words[2]));
                     break;
                 case "key":
                     var key = Enum.Parse<KeyCode>(words[1] + "Arrow");

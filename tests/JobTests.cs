@@ -32,12 +32,6 @@ public class JobTests
 
     private RoutineType Routine => (RoutineType)EnemyField("m_routine").GetValue(m_enemy);
 
-    private static void Click(float x, float y)
-    {
-        Input.mousePosition = new Vector3(x, y, 0f);
-        Input.buttonsDown.Add(0);
-    }
-
     /// <summary>
     /// Lets the enemy patrol for a second, then puts the player 3 units in front of it.
     /// </summary>
@@ -59,7 +53,7 @@ public class JobTests
     public void P1_ClickWalksThePlayerToTheGroundPointUnderIt()
     {
         Click(25f, 10f);
-        Frames(2);
+        Frames(1);
         Assert.True(PlayerSpeedParameter > 0f);
         Frames(60);
         Assert.Equal(0f, Vector3.Distance(Player.position, new Vector3(5f, 0f, -10f)), 3);
@@ -91,7 +85,7 @@ public class JobTests
 
         (m_player, m_enemy) = BuildScene(true);
         Click(25f, 10f);
-        Frames(30);
+        Frames(29);
         Assert.Equal(new Vector3(0f, 0f, -12f), Player.position);
     }
 
