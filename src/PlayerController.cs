@@ -71,6 +71,10 @@ public class PlayerController : MonoBehaviour
             }
         }
 
+        // Key mode moves the transform directly instead of steering through the NavMeshAgent, so
+        // the agent's velocity stays near zero; SPEED takes this speed instead.
+        float keySpeed = 0f;
+
         //もしコントロールタイプがマウスじゃなくて、キーのとき
         if (ControllerType == ControllType.Key)
         {
@@ -78,14 +82,13 @@ public class PlayerController : MonoBehaviour
             //もしも上方向に進む
             if (Input.GetKey(KeyCode.UpArrow))
             {
-                // Key mode moves the transform directly instead of steering through the
-                // NavMeshAgent, so the agent's velocity, and with it the SPEED parameter, stays
-                // near zero while moving this way.
                 transform.position += transform.forward * Speed * Time.deltaTime;
+                keySpeed = Speed;
             }
             else if(Input.GetKey(KeyCode.DownArrow))
             {
                 transform.position -= transform.forward * Speed * Time.deltaTime;
+                keySpeed = Speed;
             }
 
             //視点ベクトル
@@ -107,7 +110,7 @@ public class PlayerController : MonoBehaviour
 
         //walk animation
         //プレイヤーの移動スピード向きを取得して代入
-        m_animator.SetFloat("SPEED", m_navMeshAgent.velocity.magnitude);
+        m_animator.SetFloat("SPEED", ControllerType == ControllType.Key ? keySpeed : m_navMeshAgent.velocity.magnitude);
     }
 
     /// <summary>
