@@ -50,7 +50,7 @@ public class JobTests
     }
 
     [Fact]
-    public void P1_ClickWalksThePlayerToTheGroundPointUnderIt()
+    public void ClickWalksThePlayerToTheGroundPointUnderIt()
     {
         Click(25f, 10f);
         Frames(1);
@@ -61,7 +61,7 @@ public class JobTests
     }
 
     [Fact]
-    public void P2_ArrowKeysTurnThePlayerAndMoveItAlongItsFacing()
+    public void ArrowKeysTurnThePlayerAndMoveItAlongItsFacing()
     {
         (m_player, m_enemy) = BuildScene(true);
         foreach (var (key, frames) in new[] { (KeyCode.RightArrow, 30), (KeyCode.UpArrow, 60), (KeyCode.LeftArrow, 30), (KeyCode.DownArrow, 60) })
@@ -90,7 +90,7 @@ public class JobTests
     }
 
     [Fact]
-    public void E1_PatrolWalksTheWaypointsInOrderFiringWalkOnEach()
+    public void PatrolWalksTheWaypointsInOrderFiringWalkOnEach()
     {
         var visited = new List<Vector3>();
         for (int i = 0; i < 3000 && visited.Count < 4; i++)
@@ -106,7 +106,7 @@ public class JobTests
     }
 
     [Fact]
-    public void E2_PlayerInFrontIsChasedAtRunSpeed()
+    public void PlayerInFrontIsChasedAtRunSpeed()
     {
         PutPlayerInFront();
         Frames(10);
@@ -134,7 +134,7 @@ public class JobTests
     }
 
     [Fact]
-    public void E3_AttackFacesThePlayerAndSwingsAgainOnceTheClipHasPlayed()
+    public void AttackFacesThePlayerAndSwingsAgainOnceTheClipHasPlayed()
     {
         PutPlayerInFront();
         RunUntil(RoutineType.Attack);
@@ -156,7 +156,7 @@ public class JobTests
     }
 
     [Fact]
-    public void E4_EnemyChasesAgainOutOfRangeAndPatrolsFromTheNearestWaypointOnceThePlayerIsFar()
+    public void EnemyChasesAgainOutOfRangeAndPatrolsFromTheNearestWaypointOnceThePlayerIsFar()
     {
         PutPlayerInFront();
         RunUntil(RoutineType.Attack);
@@ -176,7 +176,7 @@ public class JobTests
     }
 
     [Fact]
-    public void E5_ChangeRoutineTakesOnlyTheListedTransitions()
+    public void ChangeRoutineTakesOnlyTheListedTransitions()
     {
         Engine.Frame();
         var reasonType = typeof(EnemyController).GetNestedType("ReasonForChange", BindingFlags.NonPublic);
