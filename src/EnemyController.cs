@@ -24,13 +24,13 @@ public class EnemyController : MonoBehaviour
     private Animator m_animator;
 
     //アニメーション用のトリガーのアニメーションパラメータの名前
-    private const string kAnimatorPramWalk = "WALK";
-    private const string kAnimatorPramRun = "RUN";
+    private const string kAnimatorParamWalk = "WALK";
+    private const string kAnimatorParamRun = "RUN";
     /// <summary>
     /// These names must match trigger parameters in the Animator controller. Attack() also checks
     /// for a state named "Attack", which is a separate name from the trigger.
     /// </summary>
-    private const string kAnimatorPramAttack = "ATTACK";
+    private const string kAnimatorParamAttack = "ATTACK";
     
     //インスペクタ上で指定可能な敵のステータス
     [SerializeField]
@@ -185,7 +185,7 @@ public class EnemyController : MonoBehaviour
                     }
 
                     //アニメーション再生
-                    m_animator.SetTrigger(kAnimatorPramWalk);
+                    m_animator.SetTrigger(kAnimatorParamWalk);
                 }
 
                 //指定された巡回先へ移動する
@@ -255,7 +255,7 @@ public class EnemyController : MonoBehaviour
             if (m_animator.GetCurrentAnimatorStateInfo(0).IsName("Attack"))
             {
                 //再度指定されていたアニメーション再生
-                m_animator.SetTrigger(kAnimatorPramAttack);
+                m_animator.SetTrigger(kAnimatorParamAttack);
 
                 //攻撃のたびにプレイヤーへ向きを変える
                 transform.LookAt(Player);
@@ -337,7 +337,7 @@ public class EnemyController : MonoBehaviour
             //巡回の場合
             case RoutineType.Patrol:
                 //巡回アニメーションの再生
-                m_animator.SetTrigger(kAnimatorPramWalk);
+                m_animator.SetTrigger(kAnimatorParamWalk);
 
                 //巡回モーションの移動速度代入
                 m_moveSpeed = WalkSpeed;
@@ -369,7 +369,7 @@ public class EnemyController : MonoBehaviour
             //追跡の場合
             case RoutineType.Chase:
                 //追尾アニメーションの再生
-                m_animator.SetTrigger(kAnimatorPramRun);
+                m_animator.SetTrigger(kAnimatorParamRun);
 
                 //追跡モードの移動速度を代入
                 m_moveSpeed = RunSpeed;
@@ -379,7 +379,7 @@ public class EnemyController : MonoBehaviour
             //攻撃の場合
             case RoutineType.Attack:
                 //攻撃アニメーションの再生
-                m_animator.SetTrigger(kAnimatorPramAttack);
+                m_animator.SetTrigger(kAnimatorParamAttack);
 
                 //攻撃の最初にプレイヤーに振り向く
                 transform.LookAt(Player);
